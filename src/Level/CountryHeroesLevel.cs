@@ -1,0 +1,94 @@
+using System.Collections;
+using Belmera.Common;
+using Belmera.Common.Events;
+using Belmera.Common.PauseManager;
+using Belmera.Common.Triggers;
+using Belmera.Common.Triggers.TriggerConditions;
+using Belmera.Common.Triggers.TriggerHandlerConfig;
+using Belmera.Game.LevelObject;
+using Belmera.Game.LevelObject.Components;
+using Belmera.Game.LevelObject.Components.Movement;
+using Belmera.Game.LevelObject.Components.Tasks;
+using Belmera.Utils.Singleton;
+using UnityEngine;
+
+namespace Level
+{
+    public class CountryHeroesLevel : Belmera.Game.Level.Level
+    {
+        public bool CanStart
+        {
+            get { return _canStart; }
+        }
+
+        #region Lifecycle callbacks
+
+        protected override void Init()
+        {
+            base.Init();
+            if (Application.isEditor)
+            {
+                Cheats.Enabled = true;
+            }
+            Paused = false;
+            AdvancedHighlight.ConcurrentGlows = 0;
+            SceneSingleton<EventManager>.Instance.AddEventListener<TriggerHandlerEvent>(OnTriggerHandlerEvent);
+            if (((CountryHeroesLevelConfig)LevelConfig).LevelStartTrigger != null)
+            {
+                _startTrigger = ((CountryHeroesLevelConfig)LevelConfig).LevelStartTrigger.GetHandler();
+                _startTrigger.Start();
+            }
+            else
+            {
+                StartCoroutine(Startlevel());
+            }
+
+            _endTrigger = ((CountryHeroesLevelConfig)LevelConfig).LevelEndTrigger.GetHandler();
+
+            _endTrigger.Start();
+        }
+
+        #endregion
+
+        #region Private methods
+
+        private void OnTriggerHandlerEvent(TriggerHandlerEvent triggerHandlerEvent)
+        {
+            if(triggerHandlerEvent.EventSubtype != TriggerHandlerEventType.HandlerActivated)
+                return;
+
+            if (triggerHandlerEvent.Target == _startTrigger)
+            {
+                _canStart = true;
+                Started = true;
+            }
+            else if (triggerHandlerEvent.Target == _endTrigger)
+            {
+                FindObjectOfType<WinMenu>().Show();
+            }
+        }
+
+        private IEnumerator Startlevel()
+        {
+            yield return new WaitForSeconds(1f);
+            _canStart = true;
+            Started = true;
+        }
+
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            SceneSingleton<EventManager>.Instance?.RemoveEventListener<TriggerHandlerEvent>(OnTriggerHandlerEvent);
+        }
+
+        #endregion
+
+        #region Private members
+
+        private ITriggerHandler _startTrigger;
+        private ITriggerHandler _endTrigger;
+        private bool _canStart;
+
+        #endregion
+    }
+}
