@@ -5,7 +5,7 @@ using Belmera.Game.NavGraph;
 using Belmera.Utils.Cache;
 using Belmera.Utils.Singleton;
 using UnityEngine;
-using Task = Belmera.Game.LevelObject.Components.Tasks.Task;
+using Task = Belmera.Game.TaskManagement.Task;
 
 namespace Level
 {

@@ -1,14 +1,9 @@
 using System.Collections;
 using Belmera.Common;
 using Belmera.Common.Events;
-using Belmera.Common.PauseManager;
 using Belmera.Common.Triggers;
-using Belmera.Common.Triggers.TriggerConditions;
-using Belmera.Common.Triggers.TriggerHandlerConfig;
 using Belmera.Game.LevelObject;
 using Belmera.Game.LevelObject.Components;
-using Belmera.Game.LevelObject.Components.Movement;
-using Belmera.Game.LevelObject.Components.Tasks;
 using Belmera.Utils.Singleton;
 using UnityEngine;
 
@@ -64,6 +59,7 @@ namespace Level
             }
             else if (triggerHandlerEvent.Target == _endTrigger)
             {
+                SceneSingleton<EventManager>.Instance.DispatchEvent(new Belmera.Game.Level.LevelEvent(Belmera.Game.Level.LevelEventType.COMPLETED));
                 FindObjectOfType<WinMenu>().Show();
             }
         }

@@ -7,7 +7,6 @@ using Belmera.Common.Events;
 using Belmera.Common.Profiles;
 using Belmera.Game.Level;
 using Belmera.Utils.Cache;
-using Belmera.Utils.Diag;
 using Belmera.Utils.Singleton;
 
 namespace Level {

@@ -40,7 +40,7 @@ namespace Level {
                 _text.transform.localScale = new Vector3(1, 1, 1);
             }
 
-            if (noResourceEvent.EventSubtype != NoResourceEventType.BLINK) {
+            if (noResourceEvent.EventSubtype != NoResourceEventType.NO_RESOURCE) {
                 return;
             }
             if (noResourceEvent.Target != _resource) {

@@ -53,7 +53,7 @@ namespace Level
                     }
                     break;
                 default:
-                    throw new ArgumentOutOfRangeException();
+                    break;
             }
         }
     }

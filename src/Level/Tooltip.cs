@@ -49,7 +49,7 @@ namespace Level
     
         private void OnLevelEvent(LevelEvent levelEvent)
         {
-            if (levelEvent.EventSubtype == LevelEventType.Win)
+            if (levelEvent.EventSubtype == LevelEventType.COMPLETED)
             {
                 Hide();
             }
@@ -129,7 +129,7 @@ namespace Level
             {
                 Show(levelObject);
             }
-            else if (levelMouseEvent.EventSubtype != LevelMouseEventType.MouseUp || levelObject == null)
+            else if (levelMouseEvent.EventSubtype != LevelMouseEventType.OnClick || levelObject == null)
             {
                 Hide();
             }

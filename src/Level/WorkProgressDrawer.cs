@@ -42,7 +42,7 @@ namespace Level
 
         private void OnTaskEvent(TaskInQueueEvent taskInQueueEvent)
         {
-            if (taskInQueueEvent.EventSubtype == TaskManagerEventType.TaskEnqueued)
+            if (taskInQueueEvent.EventSubtype == TaskManagerEventType.ADDED_TO_QUEUE)
             {
                 SceneSingleton<Belmera.Game.Level.Level>.Instance.StartCoroutine(DelayedTaskShow(taskInQueueEvent.Target));
             }
@@ -97,7 +97,7 @@ namespace Level
 
         private void OnLevelMouseEvent(LevelMouseEvent levelMouseEvent)
         {
-            if (!isActiveAndEnabled && levelMouseEvent.EventSubtype == LevelMouseEventType.PointerEnter)
+            if (!isActiveAndEnabled && levelMouseEvent.EventSubtype == LevelMouseEventType.MouseEnter)
             {
                 var levelObject = levelMouseEvent.Target as LevelObject;
 
@@ -122,7 +122,7 @@ namespace Level
                 UpdateWorkComponent(workProgress);
                 UpdateProducerComponent(producer);
             }
-            else if (isActiveAndEnabled && levelMouseEvent.EventSubtype == LevelMouseEventType.PointerExit)
+            else if (isActiveAndEnabled && levelMouseEvent.EventSubtype == LevelMouseEventType.OnMouseLeave)
             {
                 Hide();
             }

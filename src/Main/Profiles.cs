@@ -6,7 +6,6 @@ using Belmera.Common.Profiles;
 using Belmera.Utils.Singleton;
 using UnityEngine.UI;
 using System;
-using Belmera.Common.PauseManager;
 
 namespace Main
 {

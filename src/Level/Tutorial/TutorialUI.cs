@@ -5,7 +5,6 @@ using Belmera.Common.Events;
 using Belmera.Common.Localization;
 using Belmera.Common.Profiles;
 using Belmera.Common.Triggers;
-using Belmera.Common.UI;
 using Belmera.Game.Level;
 using Belmera.Game.LevelObject;
 using Belmera.Game.TaskManagement;
@@ -63,7 +62,7 @@ namespace Level.Tutorial
 
 		private void OnTaskManagerEvent(TaskInQueueEvent taskInQueueEvent)
 		{
-			if (taskInQueueEvent.EventSubtype != TaskManagerEventType.Add || _arrowsByObjects.Count == 0)
+			if (taskInQueueEvent.EventSubtype != TaskManagerEventType.ADDED_TO_QUEUE || _arrowsByObjects.Count == 0)
 				return;
 
 			if (!_arrowsByObjects.ContainsKey(taskInQueueEvent.Target.Target))
@@ -294,7 +293,7 @@ namespace Level.Tutorial
 			if (_triggerHandler != triggerHandlerEvent.Target)
 				return;
 
-			if (triggerHandlerEvent.EventSubtype != TriggerHandlerEventType.Completed)
+			if (triggerHandlerEvent.EventSubtype != TriggerHandlerEventType.HandlerActivated)
 				return;
 
 			HideTutorial();

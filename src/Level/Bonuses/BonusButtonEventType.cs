@@ -1,0 +1,9 @@
+namespace Level.Bonuses
+{
+    public enum BonusButtonEventType
+    {
+        BonusReady,
+        BonusActivated,
+        BonusDeactivated
+    }
+}

@@ -1,0 +1,7 @@
+namespace Level.ContextMenu
+{
+    public enum ContextMenuEventType
+    {
+        NO_RESOURCE
+    }
+}

@@ -1,0 +1,8 @@
+namespace Level
+{
+    public enum GizbornMechanismEventType
+    {
+        Charge,
+        Fire
+    }
+}

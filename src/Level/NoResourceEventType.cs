@@ -1,0 +1,6 @@
+namespace Level {
+    public enum NoResourceEventType {
+        NO_RESOURCE,
+        STOP_BLINK
+    }
+}

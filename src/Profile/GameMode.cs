@@ -1,0 +1,9 @@
+namespace Profile
+{
+    public enum GameMode
+    {
+        Normal,
+        Timer,
+        TUTORIAL
+    }
+}
