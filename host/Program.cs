@@ -2,6 +2,7 @@
 // one a line from standard input, runs frames, and prints the engine's log as it grows and, on "show", the screen.
 using System;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using Belmera.Game.Level;
 using Belmera.Game.LevelObject;
@@ -25,7 +26,19 @@ namespace Host
             Scenes.Start();
             string line;
             while ((line = Console.ReadLine()) != null)
+            {
+                var before = SavedFiles();
                 Run(line.Trim());
+                foreach (var file in SavedFiles().Except(before))
+                    Console.WriteLine("file written: " + file.Split('|')[0]);
+            }
+        }
+
+        /// <summary>What the game has saved for the user: Documents/Game under the home folder.</summary>
+        private static string[] SavedFiles()
+        {
+            var folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "Documents", Application.productName);
+            return Directory.Exists(folder) ? Directory.GetFiles(folder).Select(f => f + "|" + File.GetLastWriteTimeUtc(f).Ticks).ToArray() : new string[0];
         }
 
         public static void Run(string line)
