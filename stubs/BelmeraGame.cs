@@ -493,7 +493,7 @@ namespace Belmera.Game.LevelObject.Components.Producer.ObjectProducer
     public class ObjectProducerComponent : MonoBehaviour
     {
         public string ProducingState;
-        public float ProductionTime = 5f;
+        public float ProductionTime = 10f;
         public float Progress { get; private set; }
         public LevelObject LevelObject => GetComponent<LevelObject>();
         public bool Active => LevelObject.CurrentStateName == ProducingState;
@@ -537,13 +537,14 @@ namespace Belmera.Game.LevelObject.Components.Producer.ResourceValueProducer
         public List<ResourceValue> ResourceValues { get; set; } = new List<ResourceValue>();
         public LevelObject LevelObject => GetComponent<LevelObject>();
 
-        private void Awake() => EventManager.Instance.AddEventListener<LevelObjectEvent>(OnLevelObjectEvent);
+        private bool _producing;
 
-        private void OnDestroy() => EventManager.Instance?.RemoveEventListener<LevelObjectEvent>(OnLevelObjectEvent);
-
-        private void OnLevelObjectEvent(LevelObjectEvent e)
+        private void Update()
         {
-            if (e.Target != LevelObject || e.EventSubtype != LevelObjectEventType.StateChanged || e.Target.CurrentStateName != ProducingState) return;
+            var producing = LevelObject.CurrentStateName == ProducingState;
+            if (producing == _producing) return;
+            _producing = producing;
+            if (!producing) return;
             foreach (var value in ResourceValues)
                 Level.Instance.ChangeResource(value.Resource, value.Count);
             EventManager.Instance.DispatchEvent(new ResourceValueProducerComponentEvent(ResourceValueProducerComponentEventType.ENTERED_PRODUCTION, this));
