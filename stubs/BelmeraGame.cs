@@ -121,7 +121,7 @@ namespace Belmera.Game.Level
         public void GetLevelObjectsByTags(TagCollection tags, ref List<LevelObject> result)
         {
             result.Clear();
-            result.AddRange(LevelObjects.Where(o => o.TagCollection.Contains(tags.Tags)));
+            result.AddRange(LevelObjects.Where(o => o.TagCollection.Tags.Intersect(tags.Tags).Any()));
         }
     }
 

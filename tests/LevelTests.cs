@@ -22,7 +22,7 @@ namespace Tests
 
         private static readonly string[] Win =
         {
-            "click Farm", "click DialogClose", "click DialogClose", "wait 0.2", "click House", "wait 10", "click Quick",
+            "click TutorialClose", "click Farm", "click DialogClose", "click DialogClose", "wait 0.2", "click House", "wait 10", "click Quick",
             "click Rubble", "wait 7", "click Castle", "wait 0.2",
         };
 
@@ -45,7 +45,7 @@ namespace Tests
         [Fact]
         public void StarsFollowTheLevelTimeExceptInTimerMode()
         {
-            var slow = Win.Take(9).Append("wait 125").Concat(Win.Skip(9)).Append("show").ToArray();
+            var slow = Win.Take(10).Append("wait 125").Concat(Win.Skip(10)).Append("show").ToArray();
             var won = Screen(PlayLevel("{\"PlayerName\":\"Zed\",\"PersistentResources\":{\"tutorial\":1}}", slow), 0);
             Assert.DoesNotContain("Star3", won);
             Assert.DoesNotContain("Star2", won);
@@ -105,8 +105,8 @@ namespace Tests
         [Fact]
         public void ATaskOutsideTheRunningTutorialIsIgnored()
         {
-            var output = Play(NewHome(), "scene Level", "click DialogClose", "click House", "click Farm", "show");
-            Assert.DoesNotContain("ExtinguishFire", output);
+            var output = Play(NewHome(), "scene Level", "click DialogClose", "click TutorialClose", "click Gizborn", "click Farm", "show");
+            Assert.Contains("> click Gizborn\ncursor: cursor_active\n> click Farm", output);
             Assert.Contains("task queued: BuildFarm at Farm", output);
             Assert.Contains("TutorialText \"Put out the fire.\"", output);
         }
