@@ -94,6 +94,9 @@ namespace Tests
             Assert.Contains("Level3 off disabled", second);
             Assert.Contains("LevelImage image screenshot_level2", second);
             Assert.Contains("LevelImage image screenshot_level1", LastScreen(second));
+            var fromLevel = Play(home, "scene Level", "click WalkthroughButton", "show");
+            Assert.Contains("Level1 on", fromLevel);
+            Assert.Contains("Level2 off\n", fromLevel);
         }
 
         [Fact]
