@@ -1,5 +1,3 @@
-using System.Linq;
-using System.Text.RegularExpressions;
 using Xunit;
 using static Tests.Player;
 
@@ -7,14 +5,8 @@ namespace Tests
 {
     public class LevelExtrasTests
     {
-        private static string PlayLevel(string persistent, params string[] commands)
-        {
-            var home = NewHome();
-            WriteProfile(home, "Zed", "{\"PlayerName\":\"Zed\",\"PersistentResources\":{" + persistent + "}}");
-            return Play(home, new[] { "scene Level" }.Concat(commands).ToArray());
-        }
-
-        private static string Screen(string output, int index) => Regex.Split(output, "-- scene ").Skip(1).ElementAt(index);
+        private static string PlayLevel(string persistent, params string[] commands) =>
+            Player.PlayLevel("{\"PlayerName\":\"Zed\",\"PersistentResources\":{" + persistent + "}}", commands);
 
         [Fact]
         public void ABonusButtonCoolsDownActivatesForItsDurationAndCoolsDownAgain()

@@ -9,16 +9,8 @@ namespace Tests
     public class LevelTests
     {
         /// <summary>A player who has switched the tutorials off, in the level with its intro dialog closed.</summary>
-        private static string PlayLevel(string profile, params string[] commands)
-        {
-            var home = NewHome();
-            WriteProfile(home, "Zed", profile ?? "{\"PlayerName\":\"Zed\",\"PersistentResources\":{\"tutorial\":0}}");
-            return Play(home, new[] { "scene Level", "click DialogClose" }.Concat(commands).ToArray());
-        }
-
-        private static string After(string output, string command) => output.Substring(output.LastIndexOf("> " + command));
-
-        private static string Screen(string output, int index) => Regex.Split(output, "-- scene ").Skip(1).ElementAt(index);
+        private static string PlayLevel(string profile, params string[] commands) =>
+            Player.PlayLevel(profile ?? "{\"PlayerName\":\"Zed\",\"PersistentResources\":{\"tutorial\":0}}", commands.Prepend("click DialogClose").ToArray());
 
         private static readonly string[] Win =
         {
@@ -60,7 +52,7 @@ namespace Tests
             var output = PlayLevel(null, "wait 29", "show", "wait 2", "wait 30", "show");
             Assert.Contains("TimerBar image none fill 0.7", Screen(output, 0));
             Assert.Contains("> wait 2\nsound: time_is_up\n", output);
-            Assert.Contains("sound stopped: time_is_up\nanimation: TimerStar(Clone) Disappear\nsound: star_off", After(output, "wait 30"));
+            Assert.Contains("sound stopped: time_is_up\nanimation: TimerStar(Clone) Disappear\nsound: star_off", output.Substring(output.LastIndexOf("> wait 30")));
             var tutorial = PlayLevel("{\"PlayerName\":\"Zed\",\"GameMode\":2,\"PersistentResources\":{\"tutorial\":0}}", "show");
             Assert.DoesNotContain("LevelTimer", tutorial);
         }

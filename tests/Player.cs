@@ -1,6 +1,8 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
 
 namespace Tests
 {
@@ -27,6 +29,17 @@ namespace Tests
         }
 
         public static string Play(params string[] commands) => Play(NewHome(), commands);
+
+        /// <summary>The Level scene for a player whose profile is the given JSON.</summary>
+        public static string PlayLevel(string profile, params string[] commands)
+        {
+            var home = NewHome();
+            WriteProfile(home, "Zed", profile);
+            return Play(home, new[] { "scene Level" }.Concat(commands).ToArray());
+        }
+
+        /// <summary>The screen printed by the index-th show.</summary>
+        public static string Screen(string output, int index) => Regex.Split(output, "-- scene ").Skip(1).ElementAt(index);
 
         /// <summary>Writes a player's profile file as the game stores it.</summary>
         public static void WriteProfile(string home, string name, string json)
