@@ -24,12 +24,7 @@ namespace Belmera.Game.Resources
         public ResourceValue(Resource resource, float count) { Resource = resource; Count = count; }
     }
 
-    public class ResourceValueEvent
-    {
-        public Resource Target { get; }
-        public float Value { get; }
-        public ResourceValueEvent(Resource target, float value) { Target = target; Value = value; }
-    }
+    public class ResourceValueEvent { }
 }
 
 namespace Belmera.Game.Bonuses
@@ -71,7 +66,7 @@ namespace Belmera.Game.Level
     public class Level : SceneSingleton<Level>
     {
         private readonly Dictionary<Resource, float> _resources = new Dictionary<Resource, float>();
-        public readonly List<Bonus> Bonuses = new List<Bonus>();
+        private readonly List<Bonus> _bonuses = new List<Bonus>();
 
         public LevelConfig LevelConfig { get; set; }
         public bool Started { get; set; }
@@ -106,7 +101,7 @@ namespace Belmera.Game.Level
 
         public void AddBonus(Bonus bonus)
         {
-            Bonuses.Add(bonus);
+            _bonuses.Add(bonus);
             Engine.Write("bonus added: " + bonus.name);
         }
 
@@ -115,7 +110,7 @@ namespace Belmera.Game.Level
         public void ChangeResource(Resource resource, float delta)
         {
             _resources[resource] = GetResourceCount(resource) + delta;
-            EventManager.Instance.DispatchEvent(new ResourceValueEvent(resource, _resources[resource]));
+            EventManager.Instance.DispatchEvent(new ResourceValueEvent());
         }
 
         public void GetLevelObjectsByTags(TagCollection tags, ref List<LevelObject> result)

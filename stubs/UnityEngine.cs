@@ -23,11 +23,10 @@ namespace UnityEngine
     public static class Engine
     {
         public static readonly List<GameObject> Objects = new List<GameObject>();
-        public static readonly List<string> Log = new List<string>();
         public static Action<string> Output;
         public static Action<string> SceneBuilder;
         public static string SceneName = "";
-        public static int Frame;
+        internal static int Frame;
         internal static bool Loading;
         internal static string PendingScene;
         internal static readonly List<Coroutine> Routines = new List<Coroutine>();
@@ -35,7 +34,6 @@ namespace UnityEngine
 
         public static void Write(string line)
         {
-            Log.Add(line);
             Output?.Invoke(line);
         }
 
@@ -431,11 +429,8 @@ namespace UnityEngine
 
     public class Animator : Behaviour
     {
-        public string state = "";
-
         public void Play(string stateName)
         {
-            state = stateName;
             Engine.Write("animation: " + name + " " + stateName);
         }
     }
@@ -469,22 +464,18 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) =>
-            new Sprite { texture = texture, rect = rect, name = texture.name };
+            new Sprite { rect = rect, name = texture.name };
     }
 
     public enum CursorMode { Auto }
 
     public static class Cursor
     {
-        public static Texture2D Current { get; private set; }
-
         public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode)
         {
-            Current = texture;
             Engine.Write("cursor: " + (texture == null ? "system" : texture.name));
         }
     }

@@ -23,10 +23,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public struct SpriteState
-    {
-        public Sprite pressedSprite;
-    }
+    public struct SpriteState { }
 
     public class Button : MonoBehaviour
     {

@@ -106,11 +106,11 @@ namespace Tests
         [Fact]
         public void TooltipsShowTheTaskCostsAndRewardsAndHideOnLeaving()
         {
-            var output = PlayLevel(null, "enter Farm", "show", "exit Farm", "show", "click House", "click Gizborn", "wait 0.2",
-                "enter Rubble", "show", "enter Guard1", "show", "enter Attractor", "show", "enter OldTower", "show");
+            var output = PlayLevel(null, "enter Farm", "show", "exit Farm", "show", "click Farm", "wait 4.5", "enter Castle", "click Farm", "show",
+                "enter Guard1", "show", "enter Attractor", "show", "enter OldTower", "show");
             Assert.Contains("TooltipText \"Build the farm <sprite=\"Heroes\" index=0>\\n<sprite=\"Wood\" index=0><color=#45240c>5</color>\\n+<sprite=\"Food\" index=0><color=#2B8E05>10</color>\"", Screen(output, 0));
             Assert.DoesNotContain("Tooltip", Screen(output, 1));
-            Assert.Contains("<sprite=\"Food\" index=0><color=#45240c>5</color>", Screen(output, 2));
+            Assert.Contains("TooltipText \"Rebuild the castle <sprite=\"Heroes\" index=0>\\n<sprite=\"Wood\" index=0><color=#C81200>20</color>\"", Screen(output, 2));
             Assert.Contains("TooltipText \"A guard. Lure him away first.\"", Screen(output, 3));
             Assert.Contains("TooltipText \"Something to lure the guards with.\"", Screen(output, 4));
             Assert.Contains("TooltipText \"The old tower can't be repaired yet.\"", Screen(output, 5));
