@@ -68,9 +68,10 @@ namespace Host
                     default: throw new ArgumentException("unknown command " + command + "; commands: scene, wait, click, enter, exit, show");
                 }
             }
-            catch (Exception e) when (e is ArgumentException || e is FormatException)
+            catch (Exception e)
             {
-                Console.WriteLine("error: " + e.Message);
+                // As in Unity, an exception in the game's code is printed and the game goes on.
+                Console.WriteLine(e is ArgumentException || e is FormatException ? "error: " + e.Message : "exception: " + e);
             }
         }
 

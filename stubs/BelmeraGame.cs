@@ -261,6 +261,7 @@ namespace Belmera.Game.LevelObject.Components
 
         private void Start()
         {
+            // Finds the renderers once at the start, so that what GetRenderers gathers is there before any hover.
             GetRenderers();
             EventManager.Instance.AddEventListener<LevelMouseEvent>(OnLevelMouseEvent);
         }
