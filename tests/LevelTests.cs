@@ -38,7 +38,9 @@ namespace Tests
         public void StarsFollowTheLevelTimeExceptInTimerMode()
         {
             var slow = Win.Take(10).Append("wait 125").Concat(Win.Skip(10)).Append("show").ToArray();
-            var won = Screen(PlayLevel("{\"PlayerName\":\"Zed\",\"PersistentResources\":{\"tutorial\":1}}", slow), 0);
+            var output = PlayLevel("{\"PlayerName\":\"Zed\",\"PersistentResources\":{\"tutorial\":1}}", slow.Append("wait 60").ToArray());
+            Assert.DoesNotContain("star_off", output.Substring(output.IndexOf("sound: win")));
+            var won = Screen(output, 0);
             Assert.DoesNotContain("Star3", won);
             Assert.DoesNotContain("Star2", won);
             Assert.Contains("Star1 image none", won);
