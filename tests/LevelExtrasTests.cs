@@ -62,6 +62,17 @@ namespace Tests
         }
 
         [Fact]
+        public void TheMouseStaysHeldUnderDialogsAndUnderTutorialsWithoutTasks()
+        {
+            var output = PlayLevel("\"tutorial\":1", "click DialogClose", "click Gizborn", "click TutorialClose", "click Farm", "enter Guard1",
+                "click DialogClose", "click DialogClose", "click House", "wait 10", "click Trap");
+            Assert.Contains("task queued: BuildFarm at Farm", output);
+            Assert.DoesNotContain("StartGizborn", output);
+            Assert.DoesNotContain("highlight", output);
+            Assert.DoesNotContain("SetTrap", output);
+        }
+
+        [Fact]
         public void NoTutorialShowsWhenTheProfilesTutorialCountIsZero()
         {
             var output = PlayLevel("\"tutorial\":0", "click DialogClose", "show", "click Gizborn");

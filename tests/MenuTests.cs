@@ -105,7 +105,7 @@ namespace Tests
             var home = NewHome();
             var output = Play(home, "enter WalkthroughButton", "exit WalkthroughButton");
             Assert.Contains("> enter WalkthroughButton\ncursor: cursor_active\n> exit WalkthroughButton\ncursor: cursor_normal", output);
-            output = Play(home, "scene Level", "click DialogClose", "enter Farm", "exit Farm", "enter Guard1");
+            output = Play(home, "scene Level", "click DialogClose", "click TutorialClose", "enter Farm", "exit Farm", "enter Guard1");
             Assert.Contains("> enter Farm\ncursor: cursor_active\n> exit Farm\ncursor: cursor_normal\n> enter Guard1\nhighlight", output);
             WriteProfile(home, "Player", "{\"PlayerName\":\"Player\",\"SystemCursor\":true}");
             output = Play(home, "enter WalkthroughButton", "exit WalkthroughButton");

@@ -141,10 +141,10 @@ namespace Level.Tutorial
 					break;
 			}
 
-			EventManager.Instance.DispatchEvent(new TutorialEvent(TutorialEventType.Hide, index));
-
 			if (Level.Instance != null)
 				Level.Instance.IgnoreMouse = false;
+
+			EventManager.Instance.DispatchEvent(new TutorialEvent(TutorialEventType.Hide, index));
 		}
 
 		private void HideContent()
