@@ -506,8 +506,6 @@ namespace UnityEngine
         {
             get
             {
-                var env = Environment.GetEnvironmentVariable("GAME_STREAMING_ASSETS");
-                if (!string.IsNullOrEmpty(env)) return env;
                 for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
                     if (Directory.Exists(Path.Combine(dir.FullName, "StreamingAssets")))
                         return Path.Combine(dir.FullName, "StreamingAssets");
