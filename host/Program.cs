@@ -24,6 +24,7 @@ namespace Host
             CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
             Engine.Output = Console.WriteLine;
             Scenes.Start();
+            Engine.Step(FrameTime);
             string line;
             while ((line = Console.ReadLine()) != null)
             {
