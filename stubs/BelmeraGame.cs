@@ -206,7 +206,17 @@ namespace Belmera.Game.LevelObject
         public string CurrentStateName { get; private set; }
         public LevelObjectState CurrentState => States.FirstOrDefault(s => s.Name == CurrentStateName);
 
+        private bool _entered;
+
         private void Awake() => CurrentStateName = States.FirstOrDefault()?.Name;
+
+        /// <summary>Enters the first state on the first frame, once every component has started listening.</summary>
+        private void Update()
+        {
+            if (_entered) return;
+            _entered = true;
+            SetState(CurrentStateName);
+        }
 
         public void SetState(string stateName)
         {

@@ -41,6 +41,7 @@ namespace Tests
             Assert.Contains("DialogText0 \"Robin: The village needs us. Let's get to work!\"", Screen(output, 0));
             Assert.Contains("level: not started", Screen(output, 0));
             Assert.Contains("DialogText1 \"Robin: The house is on fire!\"", Screen(output, 1));
+            Assert.DoesNotContain("The village needs us", Screen(output, 1));
             Assert.Contains("level: not started", Screen(output, 1));
             Assert.Contains("DialogText0 \"King: Send the heroes, quickly!\"", Screen(output, 2));
             Assert.DoesNotContain("DialogWindow", Screen(output, 3));

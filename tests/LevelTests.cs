@@ -35,6 +35,17 @@ namespace Tests
         }
 
         [Fact]
+        public void ALevelWithoutAStartTriggerStartsAfterASecondAndItsWinOpensTheNextLevel()
+        {
+            var output = Play(NewHome(), "scene Level2", "wait 0.8", "show", "wait 0.4", "show", "wait 10", "click Quick", "click ToTheMap",
+                "click WalkthroughButton", "show");
+            Assert.Contains("level: not started", Screen(output, 0));
+            Assert.Contains("level: started", Screen(output, 1));
+            Assert.Contains("> click Quick\nsound: win\nanimation: WinMenu Show", output);
+            Assert.Contains("Level3 on", Screen(output, 2));
+        }
+
+        [Fact]
         public void StarsFollowTheLevelTimeExceptInTimerMode()
         {
             var slow = Win.Take(10).Append("wait 125").Concat(Win.Skip(10)).Append("show").ToArray();
@@ -153,10 +164,14 @@ namespace Tests
         [Fact]
         public void AnUpgradeIconFollowsTheOfferedTaskAndItsAvailability()
         {
-            var output = PlayLevel(null, "click Farm", "wait 5", "show", "click Rubble", "click Gizborn", "show", "wait 7", "click Farm", "wait 5", "show");
-            Assert.Contains("UpgradeIcon(Clone) image upgrade_active", Screen(output, 0));
-            Assert.Contains("UpgradeIcon(Clone) image upgrade_inactive", Screen(output, 1));
-            Assert.DoesNotContain("UpgradeIcon(Clone)", Screen(output, 2));
+            const string farm = " at (1310, 590, 0)", castle = " at (1710, 890, 0)";
+            var output = PlayLevel(null, "show", "click Farm", "wait 5", "show", "click Rubble", "click Gizborn", "show", "wait 7", "show",
+                "click Farm", "wait 5", "show");
+            Assert.Contains("UpgradeIcon(Clone) image upgrade_inactive" + castle, Screen(output, 0));
+            Assert.Contains("UpgradeIcon(Clone) image upgrade_active" + farm, Screen(output, 1));
+            Assert.Contains("UpgradeIcon(Clone) image upgrade_inactive" + farm, Screen(output, 2));
+            Assert.Contains("UpgradeIcon(Clone) image upgrade_active" + castle, Screen(output, 3));
+            Assert.DoesNotContain(farm, Screen(output, 4));
         }
 
         [Fact]
