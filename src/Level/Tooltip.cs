@@ -40,7 +40,7 @@ namespace Level
         protected override void Init()
         {
             gameObject.SetActive(false);
-            _text = GetComponentInChildren<TextMeshProUGUI>();
+            _text = GetComponentInChildren<TextMeshProUGUI>(true);
             _image = GetComponent<Image>();
             SceneSingleton<EventManager>.Instance.AddEventListener<ResourceValueEvent>(OnResourceValueEvent);
             SceneSingleton<EventManager>.Instance.AddEventListener<LevelMouseEvent>(OnLevelMouseEvent);

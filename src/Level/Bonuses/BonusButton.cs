@@ -127,7 +127,7 @@ namespace Level.Bonuses
             if(Belmera.Game.Level.Level.Instance == null || _button.interactable || Belmera.Game.Level.Level.Instance.Paused || !Belmera.Game.Level.Level.Instance.Started)
                 return;
                 
-            _currentCooldown += Time.deltaTime * Time.timeScale;
+            _currentCooldown += Time.deltaTime;
             
             if (_bonusActive)
             {
