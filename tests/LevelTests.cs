@@ -180,6 +180,7 @@ namespace Tests
             var output = PlayLevel(null, "enter Sawmill", "wait 2", "show", "exit Sawmill", "show", "click Gizborn", "wait 1.2",
                 "enter Gizborn", "wait 1", "show", "wait 1", "show");
             Assert.Matches("WorkProgressBar image none fill 0\\.[1-9]", Screen(output, 0));
+            Assert.DoesNotContain("exception", output);
             Assert.DoesNotContain("WorkProgress", Screen(output, 1));
             Assert.Matches("WorkProgressBar image none fill 0\\.[4-6]", Screen(output, 2));
             Assert.Contains("debug: Gizborn fires", output);

@@ -135,10 +135,16 @@ namespace Level
             gameObject.SetActive(true);
 
             _currentLevelObject = levelObject;
-            var navGraphPoint = levelObject.GetComponent<WorkComponent>().GetWorkpoint();
-            Debug.Log(navGraphPoint.transform.position);
-            transform.position = Camera.main.WorldToScreenPoint
-            (navGraphPoint.transform.position + new Vector3(navGraphPoint.Center.x, navGraphPoint.Center.y) + Vector3.down * 0.4f);
+            // A producer without a work component has no work point: the bar goes under the object itself.
+            var workComponent = levelObject.GetComponent<WorkComponent>();
+            var barPosition = levelObject.transform.position;
+            if (workComponent != null)
+            {
+                var navGraphPoint = workComponent.GetWorkpoint();
+                Debug.Log(navGraphPoint.transform.position);
+                barPosition = navGraphPoint.transform.position + new Vector3(navGraphPoint.Center.x, navGraphPoint.Center.y);
+            }
+            transform.position = Camera.main.WorldToScreenPoint(barPosition + Vector3.down * 0.4f);
 
             var rt = transform as RectTransform;
             var appRect = transform.parent.transform as RectTransform;
