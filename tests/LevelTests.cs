@@ -35,14 +35,17 @@ namespace Tests
         }
 
         [Fact]
-        public void ALevelWithoutAStartTriggerStartsAfterASecondAndItsWinOpensTheNextLevel()
+        public void ALevelWithoutAStartTriggerStartsAfterASecondOnceItsDialogIsClosedAndItsWinOpensTheNextLevel()
         {
-            var output = Play(NewHome(), "scene Level2", "wait 0.8", "show", "wait 0.4", "show", "wait 10", "click Quick", "click ToTheMap",
-                "click WalkthroughButton", "show");
+            var output = Play(NewHome(), "scene Level2", "click DialogClose", "wait 0.8", "show", "wait 0.4", "show", "wait 10", "click Quick",
+                "click ToTheMap", "click WalkthroughButton", "show");
             Assert.Contains("level: not started", Screen(output, 0));
             Assert.Contains("level: started", Screen(output, 1));
             Assert.Contains("> click Quick\nsound: win\nanimation: WinMenu Show", output);
             Assert.Contains("Level3 on", Screen(output, 2));
+            var dialogOpen = Play(NewHome(), "scene Level2", "wait 1.2", "show", "click DialogClose", "show");
+            Assert.Contains("level: not started", Screen(dialogOpen, 0));
+            Assert.Contains("level: started", Screen(dialogOpen, 1));
         }
 
         [Fact]

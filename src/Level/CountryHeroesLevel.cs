@@ -5,6 +5,7 @@ using Belmera.Common.Triggers;
 using Belmera.Game.LevelObject;
 using Belmera.Game.LevelObject.Components;
 using Belmera.Utils.Singleton;
+using Level.Dialogs;
 using UnityEngine;
 
 namespace Level
@@ -68,7 +69,10 @@ namespace Level
         {
             yield return new WaitForSeconds(1f);
             _canStart = true;
-            Started = true;
+            // A dialog still open keeps the level waiting: closing it starts the level.
+            var dialogsUI = FindObjectOfType<DialogsUI>();
+            if (dialogsUI == null || !dialogsUI.IsShowing)
+                Started = true;
         }
 
         protected override void OnDestroy()

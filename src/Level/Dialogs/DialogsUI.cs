@@ -27,6 +27,8 @@ namespace Level.Dialogs
 		private List<Dialog> _showedDialogs;
 		private int _dialogIndex;
 		private int _currentImage;
+
+		public bool IsShowing => _dialogsQueue.Count > 0;
 		
 		private void Awake()
 		{
