@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 using static Tests.Player;
 
@@ -71,6 +72,15 @@ namespace Tests
             Assert.DoesNotContain("StartGizborn", output);
             Assert.DoesNotContain("highlight", output);
             Assert.DoesNotContain("SetTrap", output);
+        }
+
+        [Fact]
+        public void ATutorialShownOverAnotherTakesOverItsMouseHoldAndCloseTrigger()
+        {
+            string[] farmOverBonus = { "scene Level2", "click DialogClose", "wait 12" };
+            Assert.Contains("task queued: BuildFarm at Farm", Play(NewHome(), farmOverBonus.Append("click Farm").ToArray()));
+            var output = Play(NewHome(), farmOverBonus.Concat(new[] { "click Quick", "show" }).ToArray());
+            Assert.Contains("TutorialText \"Click the farm to build it.\"", Screen(output, 0));
         }
 
         [Fact]

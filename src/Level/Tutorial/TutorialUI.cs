@@ -167,6 +167,16 @@ namespace Level.Tutorial
 			
 			HideContent();
 
+			// A tutorial shown over another takes over what that one held: its close trigger and its hold on the mouse.
+			if (_triggerHandler != null)
+			{
+				_triggerHandler.Stop();
+				_triggerHandler = null;
+			}
+
+			if (_currentTutorial != null && (_currentTutorial.RestrictedTasks?.Length ?? 0) == 0)
+				Level.Instance.IgnoreMouse = false;
+
 			Tooltip.Instance.Hide();
 
 			_arrowsByObjects.Clear();
