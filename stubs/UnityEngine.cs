@@ -352,9 +352,9 @@ namespace UnityEngine
     public class WaitForEndOfFrame { }
 
     /// <summary>Reads a local file (file:// URL) at once.</summary>
-    public class WWW
+    public class WWW : IDisposable
     {
-        private readonly byte[] _bytes;
+        private byte[] _bytes;
         private readonly string _path;
 
         public WWW(string url)
@@ -375,6 +375,9 @@ namespace UnityEngine
                     return;
                 }
         }
+
+        /// <summary>Releases the downloaded bytes.</summary>
+        public void Dispose() => _bytes = null;
     }
 
     public class Transform : Component

@@ -46,6 +46,7 @@ namespace Level {
             if (noResourceEvent.Target != _resource) {
                 return;
             }
+            _blink?.Complete();
             _text.color = _initialColor;
             _text.transform.localScale = new Vector3(1, 1, 1);
 

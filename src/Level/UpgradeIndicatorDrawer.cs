@@ -59,6 +59,11 @@ namespace Level
             }
             
             yield return new WaitForEndOfFrame();
+            // Another event in this frame may have shown the indicator already, or the state may no longer offer the task.
+            if (_existingIndocators.ContainsKey(levelObject) || !levelObject.CurrentState.Tasks.Intersect(_tasks).Any(t => !SceneSingleton<Belmera.Game.Level.Level>.Instance.LevelConfig.RestrictedTasks.Contains(t)))
+            {
+                yield break;
+            }
             GameObject upgradeIndicator = SceneSingleton<PrefabsCache>.Instance.GetCachedInstanceForPrefab(_iconCachable);
             upgradeIndicator.GetComponent<UpgradeIndicator>().SetLevelObject(levelObject);
             upgradeIndicator.transform.SetParent(transform, false);

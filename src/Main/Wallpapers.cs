@@ -42,6 +42,7 @@ namespace Main
                 yield return localFile;
                 var texture = new Texture2D(1, 1, TextureFormat.ARGB32, false);
                 localFile.LoadImageIntoTexture(texture);
+                localFile.Dispose();
                 var sprite = Sprite.Create(texture,
                     new Rect(0.0f, 0.0f, texture.width, texture.height), new Vector2(0f, 0f));
                 _wallpapers[i] = sprite;
