@@ -57,7 +57,7 @@ namespace Level {
             star = PrefabsCache.Instance.GetCachedInstanceForPrefab(cachablePrefab);
             _levelStars.Enqueue(star.GetComponent<Animator>());
             star.transform.SetParent(_progressBar.transform, false);
-            star.transform.localPosition = new Vector3(0f, 0f, 0f);
+            star.transform.localPosition = Vector3.zero;
             star.SetActive(false);
 
             _threeStarsNormalized = 1f - _threeStarsNormalized;

@@ -37,7 +37,7 @@ namespace Level {
                 _blink?.Complete();
                 _blink = null;
                 _text.color = _initialColor;
-                _text.transform.localScale = new Vector3(1, 1, 1);
+                _text.transform.localScale = Vector3.one;
             }
 
             if (noResourceEvent.EventSubtype != NoResourceEventType.NO_RESOURCE) {
@@ -48,7 +48,7 @@ namespace Level {
             }
             _blink?.Complete();
             _text.color = _initialColor;
-            _text.transform.localScale = new Vector3(1, 1, 1);
+            _text.transform.localScale = Vector3.one;
 
             Sequence blink = DOTween.Sequence();
             _blink = blink;

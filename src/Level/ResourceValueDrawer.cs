@@ -46,7 +46,7 @@ namespace Level {
 			StartCoroutine(
 				Show(resourceValueProducerComponentEvent.Target.ResourceValues,
 					resourceValueProducerComponentEvent.Target.LevelObject,
-					"2B8E05"));
+					Tooltip.GREEN_COLOR));
 		}
 
 		private void OnTaskQueued(TaskInQueueEvent taskInQueueEvent) {
@@ -61,8 +61,8 @@ namespace Level {
 			StartCoroutine(Show(taskInQueueEvent.Target.ResourceCosts,
 				taskInQueueEvent.Target.Target,
 				taskInQueueEvent.EventSubtype != TaskManagerEventType.CANCELLED
-					? "C81200"
-					: "2B8E05"));
+					? Tooltip.RED_COLOR
+					: Tooltip.GREEN_COLOR));
 		}
 
 		private Tuple<Transform, UIElementPosition> GetParameters(
@@ -110,7 +110,7 @@ namespace Level {
 			}
 			StartCoroutine(Show(runnerBackpackEvent.Resources,
 				runnerBackpackEvent.Target.LevelObject,
-				"2B8E05"));
+				Tooltip.GREEN_COLOR));
 		}
 
 		private IEnumerator Show(System.Collections.Generic.List<ResourceValue> resources,

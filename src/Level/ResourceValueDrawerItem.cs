@@ -34,13 +34,13 @@ namespace Level {
 			transform.localScale = Vector3.one * 2f;
 			string sign;
 			switch(color) {
-				case "C81200":
+				case Tooltip.RED_COLOR:
 					sign = "-";
 					if (useOverColor) {
 						_text.color = red;
 					}
 					break;
-				case "2B8E05":
+				case Tooltip.GREEN_COLOR:
 					sign = "+";
 					if (useOverColor) {
 						_text.color = green;

@@ -44,7 +44,7 @@ namespace Main
                 localFile.LoadImageIntoTexture(texture);
                 localFile.Dispose();
                 var sprite = Sprite.Create(texture,
-                    new Rect(0.0f, 0.0f, texture.width, texture.height), new Vector2(0f, 0f));
+                    new Rect(0.0f, 0.0f, texture.width, texture.height), Vector2.zero);
                 _wallpapers[i] = sprite;
                 SceneSingleton<EventManager>.Instance.DispatchEvent(new LocalizationEvent(LocalizationEventType.TranslationChanged));
             }
