@@ -36,7 +36,7 @@ namespace Level
             }
             else
             {
-                StartCoroutine(Startlevel());
+                StartCoroutine(StartLevel());
             }
 
             _endTrigger = ((CountryHeroesLevelConfig)LevelConfig).LevelEndTrigger.GetHandler();
@@ -65,7 +65,7 @@ namespace Level
             }
         }
 
-        private IEnumerator Startlevel()
+        private IEnumerator StartLevel()
         {
             yield return new WaitForSeconds(1f);
             _canStart = true;

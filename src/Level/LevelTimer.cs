@@ -133,18 +133,18 @@ namespace Level {
 
         private float Ease(float t) {
             if (t < _threeStarsNormalized) {
-                return _threeStarsNormalized * NormilizedEase(t / _threeStarsNormalized);
+                return _threeStarsNormalized * NormalizedEase(t / _threeStarsNormalized);
             } else if (t < _twoStarsNormalized) {
-                return (_twoStarsNormalized - _threeStarsNormalized) * NormilizedEase(
+                return (_twoStarsNormalized - _threeStarsNormalized) * NormalizedEase(
                        (t - _threeStarsNormalized) / (_twoStarsNormalized - _threeStarsNormalized)
                        ) + _threeStarsNormalized;
             }
-            return (1f - _twoStarsNormalized) * NormilizedEase(
+            return (1f - _twoStarsNormalized) * NormalizedEase(
                        (t - _twoStarsNormalized) / (1f - _twoStarsNormalized)
                        ) + _twoStarsNormalized;
         }
 
-        private float NormilizedEase(float t) {
+        private float NormalizedEase(float t) {
             return t * (2f - t);
         }
     }

@@ -20,12 +20,12 @@ namespace Level
         [SerializeField]
         private Task[] _tasks;
 
-        private Dictionary<LevelObject, GameObject> _existingIndocators;
+        private Dictionary<LevelObject, GameObject> _existingIndicators;
 
         void Start()
         {
             _iconCachable = _icon.GetComponent<CachablePrefab>();
-            _existingIndocators = new Dictionary<LevelObject, GameObject>();
+            _existingIndicators = new Dictionary<LevelObject, GameObject>();
             SceneSingleton<EventManager>.Instance.AddEventListener<LevelObjectEvent>(OnLevelObjectEvent);
         }
 
@@ -53,14 +53,14 @@ namespace Level
 
         private IEnumerator ShowIndicator(LevelObject levelObject)
         {
-            if (_existingIndocators.ContainsKey(levelObject))
+            if (_existingIndicators.ContainsKey(levelObject))
             {
                 yield break;
             }
             
             yield return new WaitForEndOfFrame();
             // Another event in this frame may have shown the indicator already, or the state may no longer offer the task.
-            if (_existingIndocators.ContainsKey(levelObject) || !levelObject.CurrentState.Tasks.Intersect(_tasks).Any(t => !SceneSingleton<Belmera.Game.Level.Level>.Instance.LevelConfig.RestrictedTasks.Contains(t)))
+            if (_existingIndicators.ContainsKey(levelObject) || !levelObject.CurrentState.Tasks.Intersect(_tasks).Any(t => !SceneSingleton<Belmera.Game.Level.Level>.Instance.LevelConfig.RestrictedTasks.Contains(t)))
             {
                 yield break;
             }
@@ -86,18 +86,18 @@ namespace Level
                     (levelObjectTransform.rotation * uiElementPosition.ElementPosition * levelObjectTransform.localScale.x) + levelObjectTransform.position);
                 upgradeIndicator.transform.localScale = uiElementPosition.ElementScale;
             }
-            _existingIndocators.Add(levelObject, upgradeIndicator);
+            _existingIndicators.Add(levelObject, upgradeIndicator);
         }
         
         private void HideIndicator(LevelObject levelObject)
         {
-            if (!_existingIndocators.ContainsKey(levelObject))
+            if (!_existingIndicators.ContainsKey(levelObject))
             {
                 return;
             }
             
-            SceneSingleton<PrefabsCache>.Instance?.FreeCachedInstance(_existingIndocators[levelObject].GetComponent<CachablePrefab>());
-            _existingIndocators.Remove(levelObject);
+            SceneSingleton<PrefabsCache>.Instance?.FreeCachedInstance(_existingIndicators[levelObject].GetComponent<CachablePrefab>());
+            _existingIndicators.Remove(levelObject);
         }
     }
 }

@@ -68,9 +68,9 @@ namespace Main
 
         public void ChangeSelectedPlayer()
         {
-            foreach (var toogle in _toggleGroup.ActiveToggles())
+            foreach (var toggle in _toggleGroup.ActiveToggles())
             {
-                ProfileManager.Instance.SetActiveProfile<CountryHeroesPlayerProfile>(toogle.GetComponentInChildren<TextMeshProUGUI>().text);
+                ProfileManager.Instance.SetActiveProfile<CountryHeroesPlayerProfile>(toggle.GetComponentInChildren<TextMeshProUGUI>().text);
                 break;
             }
 

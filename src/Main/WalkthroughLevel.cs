@@ -48,7 +48,7 @@ namespace Main
 
         #endregion
 
-        #region Unity callbaks
+        #region Unity callbacks
         private void Awake()
         {
             GetComponentInChildren<TextMeshProUGUI>().text = SceneSingleton<LocalizationManager>.Instance.GetString(_levelConfig.LevelPrefixKey) + " " + _levelConfig.LevelNum;
