@@ -73,7 +73,7 @@ namespace Level {
                     OnNoResourceEvent
                     );
         }
-        private void OnResources(ResourceValueEvent levelEvent) {
+        private void OnResources(ResourceValueEvent resourceValueEvent) {
             UpdateResources();
         }
 

@@ -136,10 +136,10 @@ namespace Level {
 				GetParameters(target);
 			TaskCost[] resourcesArray = resources.ToArray();
 			for (int i = 0; i < resourcesArray.Length; ++i) {
-				TaskCost resourceValue = resourcesArray[i];
-				if (_whiteList.Contains(resourceValue.Resource)) {
+				TaskCost taskCost = resourcesArray[i];
+				if (_whiteList.Contains(taskCost.Resource)) {
 					GetResourceDrawerItem(parameters).GetComponent<
-						ResourceValueDrawerItem>().Show(resourceValue, color,
+						ResourceValueDrawerItem>().Show(taskCost, color,
 						_flightDuration);
 					yield return new WaitForSeconds(_secondsBetweenResources);
 				}

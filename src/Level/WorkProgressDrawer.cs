@@ -28,16 +28,16 @@ namespace Level
             gameObject.SetActive(false);
         }
 
-        private void OnGizborn(GizbornMechanismEvent obj)
+        private void OnGizborn(GizbornMechanismEvent gizbornMechanismEvent)
         {
-            if (obj.Target != _currentLevelObject) return;
-            if (obj.EventSubtype == GizbornMechanismEventType.Fire)
+            if (gizbornMechanismEvent.Target != _currentLevelObject) return;
+            if (gizbornMechanismEvent.EventSubtype == GizbornMechanismEventType.Fire)
             {
                 Hide();
                 return;
             }
 
-            UpdateGizborn(obj.Target.GetComponent<GizbornMechanism>());
+            UpdateGizborn(gizbornMechanismEvent.Target.GetComponent<GizbornMechanism>());
         }
 
         private void OnTaskEvent(TaskInQueueEvent taskInQueueEvent)
@@ -103,9 +103,9 @@ namespace Level
 
                 if (levelObject == null) return;
 
-                var workProgress = levelObject.GetComponent<WorkComponent>();
+                var workComponent = levelObject.GetComponent<WorkComponent>();
                 var producer = levelObject.GetComponent<ObjectProducerComponent>();
-                if ((workProgress == null || !workProgress.Active) && (producer == null || !producer.Active)) return;
+                if ((workComponent == null || !workComponent.Active) && (producer == null || !producer.Active)) return;
                 var gizbornMechanism = levelObject.GetComponent<GizbornMechanism>();
                 if (gizbornMechanism != null)
                 {
@@ -119,7 +119,7 @@ namespace Level
 
 
                 Show(levelObject);
-                UpdateWorkComponent(workProgress);
+                UpdateWorkComponent(workComponent);
                 UpdateProducerComponent(producer);
             }
             else if (isActiveAndEnabled && levelMouseEvent.EventSubtype == LevelMouseEventType.OnMouseLeave)

@@ -37,8 +37,8 @@ namespace Main
         {
             for (int i = 0; i < _wallpapersNames.Length; i++)
             {
-                var track = _wallpapersNames[i];
-                WWW localFile = new WWW("file://" + track);
+                var wallpaperName = _wallpapersNames[i];
+                WWW localFile = new WWW("file://" + wallpaperName);
                 yield return localFile;
                 var texture = new Texture2D(1, 1, TextureFormat.ARGB32, false);
                 localFile.LoadImageIntoTexture(texture);
